@@ -61,6 +61,8 @@ namespace Zaltenor.Forms
 
         private void popupMenu1_BeforePopup(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            e.Cancel = !_menuEnabled;
+            if (e.Cancel) return;
             // Counts the selection of whichever tree is showing, the bookmarks tree or the folder
             // tree. Zero means no multi-selection, so the branches below fall back to the single
             // SelectedItem.

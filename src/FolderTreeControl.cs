@@ -5,7 +5,7 @@ using System.IO;
 using System.Drawing;
 using System.Collections.Generic;
 using DevExpress.XtraBars;
-using ih = DevExpress.XtraTreeList.Handler;
+using DevExpress.Utils;
 using Zaltenor.Toys;
 using ShellDll;
 using DevExpress.XtraTreeList.Nodes;

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
-using DevExpress.XtraVerticalGrid.Rows;
 using Zaltenor.Toys;
 using ShellDll;
 
@@ -62,7 +61,7 @@ namespace Zaltenor.Forms
             Controls.Add(treeControl1);
             Name = "FolderTreeControlAsync";
             Size = new Size(336, 695);
-            Load += _FolderTreeControlAsync_Load;
+            Load += (sender, e) => InitializeTree();
             ResumeLayout(false);
         }
 
@@ -683,7 +682,7 @@ namespace Zaltenor.Forms
             _rootNode.Expanded = true;
         }
 
-        private void _FolderTreeControlAsync_Load(object sender, EventArgs e)
+        public override void InitializeTree()
         {
             if (!DesignMode)
             {

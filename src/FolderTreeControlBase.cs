@@ -5,7 +5,6 @@ using System.Drawing;
 using DevExpress.XtraBars;
 using Zaltenor.Toys;
 using ShellDll;
-using ih = DevExpress.XtraTreeList.Handler;
 using DevExpress.Utils;
 using DevExpress.XtraTreeList.Nodes;
 
