@@ -152,6 +152,8 @@ namespace DevExpress.XtraTreeList
         private int _nextId;
         private ImageCollection _selectImageList;
         private TreeListNode _lastFocused;
+        private int _updateDepth;
+        private bool _ensureFocusedVisible;
 
         public TreeList()
         {
@@ -191,7 +193,14 @@ namespace DevExpress.XtraTreeList
         public TreeListNode FocusedNode
         {
             get { return SelectedNode as TreeListNode; }
-            set { SelectedNode = value; }
+            set
+            {
+                SelectedNode = value;
+                // Inside an update the rows are not laid out yet, so the scroll waits for EndUpdate.
+                _ensureFocusedVisible = _updateDepth > 0;
+                if (!_ensureFocusedVisible)
+                    value?.EnsureVisible();
+            }
         }
 
         /// <summary>Adds a node under the node with the given Id, or at the top level for -1.</summary>
@@ -240,6 +249,23 @@ namespace DevExpress.XtraTreeList
             {
                 LabelEdit = true;
                 FocusedNode.BeginEdit();
+            }
+        }
+
+        public new void BeginUpdate()
+        {
+            _updateDepth++;
+            base.BeginUpdate();
+        }
+
+        public new void EndUpdate()
+        {
+            base.EndUpdate();
+            _updateDepth = Math.Max(0, _updateDepth - 1);
+            if (_updateDepth == 0 && _ensureFocusedVisible)
+            {
+                _ensureFocusedVisible = false;
+                FocusedNode?.EnsureVisible();
             }
         }
 
