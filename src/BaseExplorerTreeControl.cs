@@ -602,11 +602,9 @@ namespace Zaltenor.Forms
                     return;
 
                 object[] args = new object[] { this, null };
-                // The handler runs through the control's message loop, and EndInvoke waits for it
-                // to finish. The refresh below then sees its result. The handlers receive this
-                // control as sender and null as EventArgs.
-                IAsyncResult ar = base.BeginInvoke(this.DragDropped, args);
-                EndInvoke(ar);
+                // The handler finishes before the refresh below, so the refresh sees its result.
+                // The handlers receive this control as sender and null as EventArgs.
+                base.Invoke(this.DragDropped, args);
                 // Reloads the focused tree so items added by the handler appear.
                 fileTreeControl1.RefreshFocusedTree();
             }

@@ -567,7 +567,7 @@ namespace Zaltenor.Forms
 				//refresh current node, i found a bug if node has not been expaned, and press f5
 				//all subnode are disapear.				
 				e.Handled = true;
-				subjectTreeControl.ReloadTree(subjectTreeControl.TreeList.FocusedNode);
+				RefreshFocusedTree();
                 
 			}
 

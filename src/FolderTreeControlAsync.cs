@@ -430,7 +430,7 @@ namespace Zaltenor.Forms
             else if (e.KeyCode == Keys.F5 && e.Modifiers == 0)
             {
                 e.Handled = true;
-                subjectTreeControl.ReloadTree(subjectTreeControl.TreeList.FocusedNode);
+                RefreshFocusedTree();
             }
         }
 
