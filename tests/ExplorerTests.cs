@@ -123,7 +123,7 @@ namespace Zaltenor.Forms.Tests
         }
 
         [Fact]
-        public void OpenInExplorerAndOpenFilesHandPathsToTheDesktop()
+        public void OpenInExplorerHandsTheFolderToTheFileManager()
         {
             Ui.Run(() =>
             {
@@ -135,10 +135,24 @@ namespace Zaltenor.Forms.Tests
 
                     x.Tree.FocusedNode = Ui.Child(alpha, "a.txt");
                     x.Control.Menu.ItemLinks[1].Item.PerformClick();
-                    x.Control.barItem_OpenFile.PerformClick();
-                    Assert.Equal(new[] { x.Disk.P("alpha", "a.txt") }, Ui.Opened(1));
+                    Ui.Wait(300);
+                    Assert.Empty(Ui.Opened(0));
+                }
+            });
+        }
 
+        [Fact]
+        public void OpenHandsTheSelectedFilesToTheirPrograms()
+        {
+            Ui.Run(() =>
+            {
+                using (var x = new Explorer<FolderTreeControl>())
+                {
                     TreeListNode root = x.Go();
+                    x.Tree.FocusedNode = Ui.Child(root, "b.txt");
+                    x.Control.barItem_OpenFile.PerformClick();
+                    Assert.Equal(new[] { x.Disk.P("b.txt") }, Ui.Opened(1));
+
                     foreach (string name in new[] { "b.txt", "beta", "mail.eml" })
                         Ui.Child(root, name).Selected = true;
                     x.Control.barItem_OpenFile.PerformClick();

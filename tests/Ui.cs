@@ -80,11 +80,12 @@ namespace Zaltenor.Forms.Tests
             Pump(() => watch.ElapsedMilliseconds >= ms, "time");
         }
 
-        /// <summary>The paths handed to xdg-open since the last call.</summary>
+        /// <summary>The paths handed to xdg-open since the last call, once there are at least count.</summary>
         public static string[] Opened(int count)
         {
-            Pump(() => File.Exists(_openedLog) && File.ReadAllLines(_openedLog).Length >= count, "xdg-open");
-            string[] lines = count == 0 && !File.Exists(_openedLog) ? new string[0] : File.ReadAllLines(_openedLog);
+            Func<string[]> read = () => File.Exists(_openedLog) ? File.ReadAllLines(_openedLog) : new string[0];
+            Pump(() => read().Length >= count, "xdg-open");
+            string[] lines = read();
             File.Delete(_openedLog);
             return lines;
         }
