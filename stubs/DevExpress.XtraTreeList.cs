@@ -148,7 +148,8 @@ namespace DevExpress.XtraTreeList
 
     public class TreeList : TreeView, ISupportInitialize
     {
-        private readonly Dictionary<int, TreeListNode> _nodesById = new Dictionary<int, TreeListNode>();
+        // Weak, so nodes taken out of the tree (say by Nodes.Clear) can still be collected.
+        private readonly Dictionary<int, WeakReference> _nodesById = new Dictionary<int, WeakReference>();
         private int _nextId;
         private ImageCollection _selectImageList;
         private TreeListNode _lastFocused;
@@ -209,11 +210,11 @@ namespace DevExpress.XtraTreeList
             TreeListNode node = new TreeListNode(_nextId++);
             if (nodeData is object[] values && values.Length > 0)
                 node.SetValue(0, values[0]);
-            _nodesById[node.Id] = node;
+            _nodesById[node.Id] = new WeakReference(node);
             if (parentNodeId < 0)
                 Nodes.Add(node);
             else
-                ((TreeNode)_nodesById[parentNodeId]).Nodes.Add(node);
+                ((TreeNode)_nodesById[parentNodeId].Target).Nodes.Add(node);
             return node;
         }
 

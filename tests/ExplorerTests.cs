@@ -362,6 +362,12 @@ namespace Zaltenor.Forms.Tests
                     alpha.Expanded = true;
                     Assert.Equal(new[] { "Loading..." }, Ui.Texts(alpha));
                     Ui.Pump(() => Ui.Texts(alpha).SequenceEqual(new[] { "inner" }), "the placeholder to go");
+
+                    x.Tree.FocusedNode = alpha;
+                    x.Control.FolderTree.RefreshFocusedTree();
+                    x.Control.FolderTree.Dispose();
+                    Ui.Wait(300);
+                    Assert.Equal(new[] { "Loading..." }, Ui.Texts(alpha));
                 }
             });
         }
