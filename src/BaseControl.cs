@@ -11,12 +11,13 @@ namespace Zaltenor.Forms
 	public class BaseControl : UserControl
 	{
 		/// <summary>
-		/// Raised once per press when the mouse leaves the system drag rectangle; the location is in
-		/// screen coordinates.
+		/// Raised once per press when the mouse leaves the system drag rectangle; the location is where
+		/// the button went down, in screen coordinates.
 		/// </summary>
 		public event MouseEventHandler StartDragging;
 
 		private Rectangle _dragBox = Rectangle.Empty;
+		private Point _dragStart;
 
 		protected override void OnLoad(EventArgs e)
 		{
@@ -40,6 +41,7 @@ namespace Zaltenor.Forms
 				if (e.Button == MouseButtons.Left)
 				{
 					Size size = SystemInformation.DragSize;
+					_dragStart = e.Location;
 					_dragBox = new Rectangle(e.X - size.Width / 2, e.Y - size.Height / 2, size.Width, size.Height);
 				}
 			};
@@ -49,7 +51,7 @@ namespace Zaltenor.Forms
 				if (e.Button == MouseButtons.Left && _dragBox != Rectangle.Empty && !_dragBox.Contains(e.Location))
 				{
 					_dragBox = Rectangle.Empty;
-					Point screen = c.PointToScreen(e.Location);
+					Point screen = c.PointToScreen(_dragStart);
 					StartDragging?.Invoke(this, new MouseEventArgs(e.Button, 0, screen.X, screen.Y, 0));
 				}
 			};

@@ -51,7 +51,7 @@ namespace DevExpress.XtraTreeList
         public TreeListNode OldNode { get; }
     }
 
-    /// <summary>The nodes picked with Ctrl+click (or Selected = true), highlighted in the tree.</summary>
+    /// <summary>The nodes the user focused or Ctrl+clicked (or Selected = true), highlighted in the tree.</summary>
     public class TreeListMultiSelection : IEnumerable<TreeListNode>
     {
         private readonly List<TreeListNode> _nodes = new List<TreeListNode>();
@@ -221,6 +221,7 @@ namespace DevExpress.XtraTreeList
         public void DeleteNode(TreeListNode node)
         {
             node.Selected = false;
+            FocusParentOfRemoved(node.ParentNode, node);
             _nodesById.Remove(node.Id);
             node.Remove();
         }
@@ -228,6 +229,7 @@ namespace DevExpress.XtraTreeList
         public void ClearNodes()
         {
             Selection.Clear();
+            FocusedNode = null;
             _nodesById.Clear();
             Nodes.Clear();
         }
@@ -272,6 +274,29 @@ namespace DevExpress.XtraTreeList
 
         public void BeginInit() { SuspendLayout(); }
         public void EndInit() { ResumeLayout(); }
+
+        /// <summary>
+        /// Before nodes are taken out (the given one, or with null all of parent's children): when the
+        /// focused node is one of them or lies under one, focus moves once, to parent.
+        /// </summary>
+        internal void FocusParentOfRemoved(TreeListNode parent, TreeNode removed)
+        {
+            for (TreeNode n = SelectedNode; n != null; n = n.Parent)
+            {
+                if (removed == null ? n.Parent == parent : n == removed)
+                {
+                    FocusedNode = parent;
+                    return;
+                }
+            }
+        }
+
+        /// <summary>A node that the user focuses is selected too; without Ctrl it is the only one.</summary>
+        private void _SelectFocusedByUser()
+        {
+            Selection.Clear();
+            FocusedNode.Selected = true;
+        }
 
         internal void RaiseSelectionChanged()
         {
@@ -320,14 +345,27 @@ namespace DevExpress.XtraTreeList
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            // Ctrl+click adds the node to the multi-selection, or takes it out again.
-            if (e.Button == MouseButtons.Left && (ModifierKeys & Keys.Control) != 0)
+            // A left press focuses the node under it at once (its expander aside). Ctrl+click adds the
+            // node to the multi-selection, or takes it out again.
+            TreeListNode node = CalcHitInfo(e.Location).Node;
+            if (e.Button == MouseButtons.Left && node != null && HitTest(e.Location).Location != TreeViewHitTestLocations.PlusMinus)
             {
-                TreeListNode node = CalcHitInfo(e.Location).Node;
-                if (node != null)
+                bool ctrl = (ModifierKeys & Keys.Control) != 0;
+                if (ctrl)
                     node.Selected = !node.Selected;
+                FocusedNode = node;
+                if (!ctrl)
+                    _SelectFocusedByUser();
             }
             base.OnMouseDown(e);
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            TreeListNode old = FocusedNode;
+            base.OnKeyDown(e);
+            if (FocusedNode != old && FocusedNode != null && !e.Control)
+                _SelectFocusedByUser();
         }
     }
 }
@@ -340,7 +378,7 @@ namespace DevExpress.XtraTreeList.Nodes
 
         public int Id { get; }
         public TreeList TreeList => TreeView as TreeList;
-        public new TreeListNodes Nodes => new TreeListNodes(base.Nodes);
+        public new TreeListNodes Nodes => new TreeListNodes(this);
         public TreeListNode ParentNode => Parent as TreeListNode;
         public new TreeListNode NextNode => base.NextNode as TreeListNode;
 
@@ -379,12 +417,17 @@ namespace DevExpress.XtraTreeList.Nodes
 
     public class TreeListNodes : IEnumerable<TreeListNode>
     {
+        private readonly TreeListNode _owner;
         private readonly TreeNodeCollection _nodes;
-        internal TreeListNodes(TreeNodeCollection nodes) { _nodes = nodes; }
+        internal TreeListNodes(TreeListNode owner) { _owner = owner; _nodes = ((TreeNode)owner).Nodes; }
 
         public int Count => _nodes.Count;
         public TreeListNode this[int index] => (TreeListNode)_nodes[index];
-        public void Clear() { _nodes.Clear(); }
+        public void Clear()
+        {
+            _owner.TreeList?.FocusParentOfRemoved(_owner, null);
+            _nodes.Clear();
+        }
 
         public IEnumerator<TreeListNode> GetEnumerator()
         {

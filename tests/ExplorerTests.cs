@@ -190,8 +190,9 @@ namespace Zaltenor.Forms.Tests
                     string[] files = null;
                     x.Control.NewMailFromFiles += (s, e) => files = e.Paths;
                     TreeListNode root = x.Go();
-                    foreach (string name in new[] { "b.txt", "mail.eml", "alpha" })
-                        Ui.Child(root, name).Selected = true;
+                    Ui.Click(Ui.Child(root, "b.txt"), false);
+                    Ui.Click(Ui.Child(root, "mail.eml"), true);
+                    Ui.Click(Ui.Child(root, "alpha"), true);
                     x.Control.barItem_NewEmail.PerformClick();
                     Assert.Equal(new[] { x.Disk.P("b.txt"), x.Disk.P("mail.eml") }, files);
                 }

@@ -24,13 +24,16 @@ namespace Zaltenor.Forms.Tests
                     x.Control.FolderTree.Tree.ItemBrowsed += (s, e) => browsed.Add(e.Nodes);
                     TreeListNode root = x.Go();
                     TreeListNode file = Ui.Child(root, "b.txt");
+                    Ui.Click(file, false);
+                    Ui.Key(x.Tree, Keys.Return);
+                    Assert.Same(file, browsed.Single().Single());
                     Point p = Ui.Center(file);
                     Ui.Raise(x.Tree, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, p.X, p.Y, 0));
-                    Assert.Same(file, browsed.Single().Single());
+                    Assert.Same(file, browsed[1].Single());
 
-                    x.Root.Nodes[0].Selected = true; // Computer: a virtual folder
+                    Ui.Click(x.Root.Nodes[0], false); // Computer: a virtual folder
                     Ui.Key(x.Tree, Keys.Return);
-                    Assert.Single(browsed);
+                    Assert.Equal(2, browsed.Count);
                 }
             });
         }
@@ -46,9 +49,13 @@ namespace Zaltenor.Forms.Tests
                     x.Control.FolderTree.Tree.ItemDelete += (s, e) => deleted = e.Nodes;
                     TreeListNode alpha = x.Go("alpha");
                     TreeListNode root = alpha.ParentNode;
-                    Ui.Child(alpha, "a.txt").Selected = true;
-                    alpha.Selected = true;
-                    Ui.Child(root, "beta").Selected = true;
+                    TreeListNode file = Ui.Child(alpha, "a.txt");
+                    Ui.Click(file, false);
+                    Ui.Key(x.Tree, Keys.Delete);
+                    Assert.Equal(new[] { file }, deleted);
+
+                    Ui.Click(alpha, true);
+                    Ui.Click(Ui.Child(root, "beta"), true);
                     Ui.Key(x.Tree, Keys.Delete);
                     Assert.Equal(new[] { alpha, Ui.Child(root, "beta") }, deleted);
                 }
@@ -79,10 +86,12 @@ namespace Zaltenor.Forms.Tests
                     Assert.Equal("a.txt", file.Text);
 
                     accept = true;
+                    x.Paths.Clear();
                     x.Control.FolderTree.Tree.BeginEditNode();
                     x.Tree.Controls.OfType<TextBox>().Single().Text = "other.txt";
                     file.EndEdit(false);
                     Assert.Equal("other.txt", value);
+                    Assert.Equal(new[] { x.Disk.P("alpha") }, x.Paths);
                     Assert.Null(file.TreeList);
                     Assert.Equal(new[] { "inner", "a.txt" }, Ui.Texts(alpha));
                 }
@@ -100,17 +109,14 @@ namespace Zaltenor.Forms.Tests
                     x.Control.FolderTree.Tree.StartDragging += (s, e) => drags.Add(e);
                     TreeListNode alpha = x.Go("alpha");
                     TreeListNode file = Ui.Child(alpha, "a.txt");
-                    x.Tree.FocusedNode = file;
-                    file.Selected = true;
-                    alpha.Selected = true;
                     Point p = Ui.Center(file);
                     Ui.Raise(x.Tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
-                    Ui.Raise(x.Tree, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, p.X + 1, p.Y, 0));
+                    Ui.Raise(x.Tree, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, p.X, p.Y + 1, 0));
                     Assert.Empty(drags);
-                    Ui.Raise(x.Tree, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, p.X + 20, p.Y, 0));
-                    Ui.Raise(x.Tree, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, p.X + 40, p.Y, 0));
+                    Ui.Raise(x.Tree, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, p.X, p.Y + 20, 0));
+                    Ui.Raise(x.Tree, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, p.X, p.Y + 40, 0));
                     Assert.Same(file, drags.Single().HitInfo.Node);
-                    Assert.Equal(new[] { alpha }, drags.Single().Nodes);
+                    Assert.Equal(new[] { file }, drags.Single().Nodes);
                 }
             });
         }

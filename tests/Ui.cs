@@ -108,6 +108,28 @@ namespace Zaltenor.Forms.Tests
             Raise(node.TreeList, "OnMouseClick", new MouseEventArgs(button, 1, p.X, p.Y, 0));
         }
 
+        /// <summary>A left click on the node through the X server, as a user gives it; with ctrl, Ctrl is held.</summary>
+        public static void Click(TreeListNode node, bool ctrl)
+        {
+            TreeList tree = node.TreeList;
+            Point p = tree.PointToScreen(Center(node));
+            bool up = false;
+            MouseEventHandler onUp = (s, e) => up = true;
+            tree.MouseUp += onUp;
+            tree.FindForm().Activate();
+            // Mono reads the modifiers when it takes an event from the X queue, so each step is pumped.
+            Xdotool("mousemove " + p.X + " " + p.Y + (ctrl ? " keydown ctrl" : ""), () => Control.ModifierKeys == (ctrl ? Keys.Control : Keys.None));
+            Xdotool("click 1", () => up);
+            Xdotool("keyup ctrl", () => Control.ModifierKeys == Keys.None);
+            tree.MouseUp -= onUp;
+        }
+
+        private static void Xdotool(string args, Func<bool> until)
+        {
+            Process.Start("xdotool", args).WaitForExit();
+            Pump(until, "xdotool " + args);
+        }
+
         public static void Key(TreeList tree, Keys key)
         {
             Raise(tree, "OnKeyUp", new KeyEventArgs(key));
