@@ -18,13 +18,9 @@ namespace Example
 			string folder = Array.Find(args, a => a != "--async");
 			Form form = new Form { Text = "Zaltenor.Forms example", Width = 500, Height = 700 };
 			if (async)
-				form.Controls.Add(Host(new BaseExplorerTreeControl<FolderTreeControlAsync>(), folder));
+				form.Controls.Add(KeepBookmarks(Host(new BaseExplorerTreeControl<FolderTreeControlAsync>(), folder)));
 			else
-			{
-				BaseExplorerTreeControl<FolderTreeControl> explorer = Host(new BaseExplorerTreeControl<FolderTreeControl>(), folder);
-				KeepBookmarks(explorer);
-				form.Controls.Add(explorer);
-			}
+				form.Controls.Add(KeepBookmarks(Host(new BaseExplorerTreeControl<FolderTreeControl>(), folder)));
 			Application.Run(form);
 		}
 
@@ -42,9 +38,9 @@ namespace Example
 		/// <summary>
 		/// The host keeps the bookmarks list and rebuilds the bookmarks tree when it changes.
 		/// </summary>
-		static void KeepBookmarks(BaseExplorerTreeControl<FolderTreeControl> explorer)
+		static BaseExplorerTreeControl<T> KeepBookmarks<T>(BaseExplorerTreeControl<T> explorer) where T : FolderTreeControlBase, new()
 		{
-			FolderTreeControl tree = explorer.FolderTree;
+			FolderTreeControlBase tree = explorer.FolderTree;
 			tree.BookmarksList = new List<DirectoryInfo>();
 			tree.InitializeBookmarksTree();
 			explorer.AddedToBookmarks += (s, e) =>
@@ -61,6 +57,7 @@ namespace Example
 					tree.BookmarksList.RemoveAll(d => d.FullName == new DirectoryInfo(path).FullName);
 				tree.InitializeBookmarksTree();
 			};
+			return explorer;
 		}
 
 		static void Print(string name, string[] paths)

@@ -719,22 +719,6 @@ namespace Zaltenor.Forms
             }
 
         }
-        /// <summary>
-        /// Initialize tree for bookmarks
-        /// </summary>
-        public void InitializeBookmarksTree()
-        {
-            TreeBookMarks.BeginUpdate();
-            TreeBookMarks.TreeList.ClearNodes();
-            foreach(DirectoryInfo f in this.BookmarksList)
-            {
-                DevExpress.XtraTreeList.Nodes.TreeListNode subNode = TreeBookMarks.AppendTreeNode(null, new NodeItem(new ShellItem(_browser, _browser.DesktopItem, f, new ShellItem.LogCallback(Tracer.TraceDebug))));
-                _AssignIcon(subNode);
-            }
-            TreeBookMarks.EndUpdate();
-            TreeBookMarks.BeginBestFit(); 
-
-        }
         
     }
 }

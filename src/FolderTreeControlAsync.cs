@@ -22,7 +22,21 @@ namespace Zaltenor.Forms
 
         private volatile bool m_Disposed;
         private string m_pathNeedToSelect;
-        public override bool Bookmarks { get; set; }
+        private bool bookmarks;
+
+        /// <summary>
+        /// Only one tree is visible at a time, as in FolderTreeControl.
+        /// </summary>
+        public override bool Bookmarks
+        {
+            get { return bookmarks; }
+            set
+            {
+                Tree.Visible = !value;
+                TreeBookMarks.Visible = value;
+                bookmarks = value;
+            }
+        }
         public override List<DirectoryInfo> BookmarksList { get; set; }
 
         /// <summary>
@@ -43,6 +57,7 @@ namespace Zaltenor.Forms
             treeControl1.PostBrowsable = true;
             treeControl1.Size = new Size(336, 695);
             treeControl1.TabIndex = 0;
+            treeControl1.Bookmarks = false;
             // 
             // treeControlBkmks
             // 
@@ -53,12 +68,13 @@ namespace Zaltenor.Forms
             treeControlBkmks.PostBrowsable = true;
             treeControlBkmks.Size = new Size(336, 695);
             treeControlBkmks.TabIndex = 0;
+            treeControlBkmks.Bookmarks = true;
             //
             // this
             // 
             AutoScaleDimensions = new SizeF(6F, 13F);
             AutoScaleMode = AutoScaleMode.Font;
-            Controls.Add(treeControl1);
+            Controls.AddRange(new Control[] { treeControl1, treeControlBkmks });
             Name = "FolderTreeControlAsync";
             Size = new Size(336, 695);
             Load += (sender, e) => InitializeTree();
@@ -455,6 +471,8 @@ namespace Zaltenor.Forms
             if (EnableLogging) Tracer.TraceDebug("Prepare node tree begin");
 
             TreeListNode node = e.Node;
+            // The tree that asks: the bookmarks tree is also built while the folder tree is shown.
+            TreeControl subjectTreeControl = (TreeControl)sender;
             IFolderTreeNodeItem item = TreeControl.GetNodeItem(node) as IFolderTreeNodeItem;
             if (item.GetType() == typeof(NodeItem))
             {
@@ -599,6 +617,8 @@ namespace Zaltenor.Forms
                 if (m_Disposed || m_CancelExpandTasksEvent.WaitOne(0,false)) 
                     return;
 
+                // The tree that holds the node; a node taken out meanwhile falls back to the shown tree.
+                TreeControl subjectTreeControl = targetNode.TreeList != null ? (TreeControl)targetNode.TreeList.Parent : this.subjectTreeControl;
                 // Begin/EndUpdate is paired only when no outer caller holds the lock, so nested
                 // updates do not unlock early.
                 bool flag = !subjectTreeControl.IsUpdateLocked;

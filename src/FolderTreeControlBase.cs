@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Windows.Forms;
 using System.Drawing;
 using DevExpress.XtraBars;
@@ -192,6 +193,23 @@ namespace Zaltenor.Forms
 			}
 		}
 		#endregion
+
+        /// <summary>
+        /// Initialize tree for bookmarks
+        /// </summary>
+        public void InitializeBookmarksTree()
+        {
+            TreeBookMarks.BeginUpdate();
+            TreeBookMarks.TreeList.ClearNodes();
+            foreach(DirectoryInfo f in this.BookmarksList)
+            {
+                DevExpress.XtraTreeList.Nodes.TreeListNode subNode = TreeBookMarks.AppendTreeNode(null, new NodeItem(new ShellItem(_browser, _browser.DesktopItem, f, new ShellItem.LogCallback(Tracer.TraceDebug))));
+                _AssignIcon(subNode);
+            }
+            TreeBookMarks.EndUpdate();
+            TreeBookMarks.BeginBestFit(); 
+
+        }
 
 		protected void _AssignIcon(DevExpress.XtraTreeList.Nodes.TreeListNode node)
 		{

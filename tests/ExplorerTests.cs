@@ -202,11 +202,17 @@ namespace Zaltenor.Forms.Tests
         [Fact]
         public void BookmarksAreAddedShownByTheToggleAndRemoved()
         {
+            Bookmarks<FolderTreeControl>();
+            Bookmarks<FolderTreeControlAsync>();
+        }
+
+        private static void Bookmarks<T>() where T : FolderTreeControlBase, new()
+        {
             Ui.Run(() =>
             {
-                using (var x = new Explorer<FolderTreeControl>())
+                using (var x = new Explorer<T>())
                 {
-                    FolderTreeControl folders = x.Control.FolderTree;
+                    FolderTreeControlBase folders = x.Control.FolderTree;
                     folders.BookmarksList = new List<DirectoryInfo>();
                     x.Control.AddedToBookmarks += (s, e) =>
                     {
@@ -218,10 +224,11 @@ namespace Zaltenor.Forms.Tests
 
                     x.Go("alpha");
                     x.Control.barItem_AddToBookmarks.PerformClick();
-                    x.Control.barItem_FavoritesTogButton.PerformClick();
-                    Assert.True(folders.Bookmarks && folders.TreeBookMarks.Visible && !folders.Tree.Visible);
                     TreeListNode bookmark = (TreeListNode)folders.TreeBookMarks.TreeList.Nodes.Cast<TreeListNode>().Single();
                     Assert.Equal("alpha", bookmark.Text);
+                    Ui.Pump(() => Ui.Texts(bookmark).Contains("inner"), "the bookmark's folders");
+                    x.Control.barItem_FavoritesTogButton.PerformClick();
+                    Assert.True(folders.Bookmarks && folders.TreeBookMarks.Visible && !folders.Tree.Visible);
 
                     folders.TreeBookMarks.TreeList.FocusedNode = bookmark;
                     x.Control.barItem_RemoveFromBookmarks.PerformClick();
