@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -27,8 +28,15 @@ namespace Zaltenor.Forms.Tests
         private static readonly Control _marshal;
         private static readonly string _openedLog;
 
+        [DllImport("libX11.so.6")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+
         static Ui()
         {
+            // Xvfb resets when its last client leaves, and a connection made meanwhile fails (as
+            // Windows Forms' own can, right after a short-lived one at start): one is held for the run.
+            while (XOpenDisplay(IntPtr.Zero) == IntPtr.Zero)
+                Thread.Sleep(50);
             // A fake xdg-open first on PATH records what the library hands to the desktop.
             string bin = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ztf-bin-" + Process.GetCurrentProcess().Id)).FullName;
             _openedLog = Path.Combine(bin, "opened.log");
