@@ -362,6 +362,7 @@ namespace DevExpress.XtraTreeList
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
+            // A node that the arrow keys (or the like) move the focus to is the user's pick.
             TreeListNode old = FocusedNode;
             base.OnKeyDown(e);
             if (FocusedNode != old && FocusedNode != null && !e.Control)
