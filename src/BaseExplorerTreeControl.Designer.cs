@@ -54,9 +54,13 @@ namespace Zaltenor.Forms
             this.barItem_OpenInExplorer,
             this.barItem_FolderProperties,
             this.barItem_RefreshTree,
-            this.barItem_FavoritesTogButton});
+            this.barItem_FavoritesTogButton,
+            this.barItem_OpenFile,
+            this.barItem_NewEmail,
+            this.barItem_AddToBookmarks,
+            this.barItem_RemoveFromBookmarks});
             this.barManager1.MainMenu = this.bar2;
-            this.barManager1.MaxItemId = 7;
+            this.barManager1.MaxItemId = 11;
             this.barManager1.StatusBar = this.bar3;
             // 
             // bar1
@@ -112,7 +116,7 @@ namespace Zaltenor.Forms
             // barItem_OpenFile
             // 
             this.barItem_OpenFile.Caption = "_OpenFile";
-            this.barItem_OpenFile.Id = 6;
+            this.barItem_OpenFile.Id = 10;
             this.barItem_OpenFile.Name = "barItem_OpenFile";
             this.barItem_OpenFile.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.barItem_OpenFile_ItemClick);
             // 

@@ -463,6 +463,9 @@ namespace Zaltenor.Forms
                 if (this.fileTreeControl1 != null)
                     this.fileTreeControl1.Dispose();
 
+                // Drops a delayed path selection that is still pending.
+                this._timer.Dispose();
+
                 if (components != null)
                     components.Dispose();
             }

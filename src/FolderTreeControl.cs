@@ -66,6 +66,8 @@ namespace Zaltenor.Forms
 				{
 					components.Dispose();
 				}
+				// Not in the control tree while the preview host shows in Panel2.
+				_mailPreview.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -407,41 +409,48 @@ namespace Zaltenor.Forms
 			}
 			catch(IOException)
 			{}
+			// The drill works on the folder tree, which holds _rootNode, even while the bookmarks
+			// tree is shown.
 			if(dir)
 			{
                 // true means this call took the update lock and must release it; a lock already
                 // held by the caller is left alone.
-                bool updateLocked = !subjectTreeControl.IsUpdateLocked;
+                bool updateLocked = !Tree.IsUpdateLocked;
 				if( updateLocked )
-					subjectTreeControl.BeginUpdate();
+					Tree.BeginUpdate();
 
-				// Drops a trailing backslash except on drive roots, e.g. C:\Temp\ becomes C:\Temp
-				// while C:\ stays, to match node paths.
-				if( path.Length > 3 && path.LastIndexOf("\\") == path.Length-1 )
-					path = path.Substring(0, path.Length-1 ); // remove last \ 
-
-                // Comparison is case-insensitive because both sides are upper-cased.
-                result = _DrillTree(_rootNode.Nodes, path.ToUpper());
-
-                if (result != null)
+				try
 				{
-                    // Expands every ancestor up to, but not including, the root so the found node
-                    // is visible before it gets focus.
-                    for( DevExpress.XtraTreeList.Nodes.TreeListNode parent_node = result; parent_node != _rootNode; parent_node = parent_node.ParentNode )
-						parent_node.Expanded = true;
+					// Drops a trailing backslash except on drive roots, e.g. C:\Temp\ becomes C:\Temp
+					// while C:\ stays, to match node paths.
+					if( path.Length > 3 && path.LastIndexOf("\\") == path.Length-1 )
+						path = path.Substring(0, path.Length-1 ); // remove last \ 
 
-                    subjectTreeControl.TreeList.FocusedNode = result;
+                    // Comparison is case-insensitive because both sides are upper-cased.
+                    result = _DrillTree(_rootNode.Nodes, path.ToUpper());
+
+                    if (result != null)
+					{
+                        // Expands every ancestor up to, but not including, the root so the found node
+                        // is visible before it gets focus.
+                        for( DevExpress.XtraTreeList.Nodes.TreeListNode parent_node = result; parent_node != _rootNode; parent_node = parent_node.ParentNode )
+							parent_node.Expanded = true;
+
+                        Tree.TreeList.FocusedNode = result;
+					}
 				}
-
-				if( updateLocked )
+				finally
 				{
-					subjectTreeControl.TreeList.EndUpdate();
+					if( updateLocked )
+					{
+						Tree.EndUpdate();
+					}
 				}
 			}
 			
 			if( result == null )
 			{
-				subjectTreeControl.TreeList.FocusedNode = _rootNode;
+				Tree.TreeList.FocusedNode = _rootNode;
 			}
 			
 			string outpath = GetNodePath( result );
@@ -486,7 +495,7 @@ namespace Zaltenor.Forms
 				}
 				else if( path.IndexOf( sub_path ) > -1 )
 				{
-                    subjectTreeControl.LoadNode( node );
+                    Tree.LoadNode( node );
 					if( ( result = _DrillTree( node.Nodes, path) ) != null )
 					{
                         break;
@@ -698,8 +707,6 @@ namespace Zaltenor.Forms
 
                 _AssignIcon(_rootNode);
 
-                // A second EndUpdate follows below after PathSelected; that one is not paired with
-                // a BeginUpdate.
                 Tree.EndUpdate();
                 //select the node at start up if true
                 if (_selectRoot)
@@ -707,7 +714,6 @@ namespace Zaltenor.Forms
                     _OnPathSelect(_rootNode);
                 }
 
-                Tree.EndUpdate();
                 Tree.BeginBestFit();
                 //expand the root node on timer
                 Timer t = new Timer();

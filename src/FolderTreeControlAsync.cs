@@ -124,8 +124,8 @@ namespace Zaltenor.Forms
         }
 
         /// <summary>
-        /// All navigation and refresh work on the bookmarks tree when Bookmarks is true, and on the
-        /// folder tree otherwise.
+        /// Selection and refresh work on the bookmarks tree when Bookmarks is true, and on the folder
+        /// tree otherwise; drilling to a path always works on the folder tree.
         /// </summary>
         private TreeControl subjectTreeControl
         {
@@ -327,36 +327,43 @@ namespace Zaltenor.Forms
                     Tracer.TraceDebug(ex.ToString());
             }
 
+            // The drill works on the folder tree, which holds _rootNode, even while the bookmarks
+            // tree is shown.
             if (pathExists)
             {
-                bool flag = !subjectTreeControl.IsUpdateLocked;
+                bool flag = !Tree.IsUpdateLocked;
                 if (flag)
-                    subjectTreeControl.BeginUpdate();
+                    Tree.BeginUpdate();
 
-                // Trims one trailing backslash so the path matches node paths, but keeps drive
-                // roots such as "C:\" (length 3) intact.
-                if (path.Length > 3 && path.LastIndexOf("\\") == path.Length - 1)
-                    path = path.Substring(0, path.Length - 1);
-
-                // The path is upper-cased because _DrillTree compares it with upper-cased node
-                // paths using plain ordinal equality.
-                node = _DrillTree(_rootNode.Nodes, path.ToUpper());
-                if (node != null)
+                try
                 {
-                    // Expands every ancestor up to, but not including, the root so the focused
-                    // node is visible.
-                    for (TreeListNode expandNode = node; expandNode != _rootNode; expandNode = expandNode.ParentNode)
-                        expandNode.Expanded = true;
-                    subjectTreeControl.TreeList.FocusedNode = node;
+                    // Trims one trailing backslash so the path matches node paths, but keeps drive
+                    // roots such as "C:\" (length 3) intact.
+                    if (path.Length > 3 && path.LastIndexOf("\\") == path.Length - 1)
+                        path = path.Substring(0, path.Length - 1);
 
+                    // The path is upper-cased because _DrillTree compares it with upper-cased node
+                    // paths using plain ordinal equality.
+                    node = _DrillTree(_rootNode.Nodes, path.ToUpper());
+                    if (node != null)
+                    {
+                        // Expands every ancestor up to, but not including, the root so the focused
+                        // node is visible.
+                        for (TreeListNode expandNode = node; expandNode != _rootNode; expandNode = expandNode.ParentNode)
+                            expandNode.Expanded = true;
+                        Tree.TreeList.FocusedNode = node;
+
+                    }
                 }
-
-                if (flag)
-                    subjectTreeControl.TreeList.EndUpdate();
+                finally
+                {
+                    if (flag)
+                        Tree.EndUpdate();
+                }
             }
 
             if (node == null)
-                subjectTreeControl.TreeList.FocusedNode = _rootNode;
+                Tree.TreeList.FocusedNode = _rootNode;
 
 
 
@@ -403,7 +410,7 @@ namespace Zaltenor.Forms
                 }
                 else if (path.IndexOf(subJectNodePath) > -1)
                 {
-                    subjectTreeControl.LoadNode(item);
+                    Tree.LoadNode(item);
                     if ((node = _DrillTree(item.Nodes, path)) != null)
                         break;
                 }

@@ -716,8 +716,14 @@ namespace Zaltenor.Forms
 			if (this._NeedPrepareNodeTreeEvent != null)
 			{
 				e.Node.TreeList.BeginUpdate();
-				this._PrepareNodeForVisualization(e.Node);
-				e.Node.TreeList.EndUpdate();
+				try
+				{
+					this._PrepareNodeForVisualization(e.Node);
+				}
+				finally
+				{
+					e.Node.TreeList.EndUpdate();
+				}
 			}
 		}
 
@@ -766,7 +772,7 @@ namespace Zaltenor.Forms
 				e.Handled = true;
 				_DeleteSelectedItems();
 			}
-			else if (e.KeyCode == Keys.Apps && e.Modifiers == Keys.None && this.TreeList.FocusedNode != null)
+			else if (e.KeyCode == Keys.Apps && e.Modifiers == Keys.None && this.TreeList.FocusedNode != null && _ShowPopupMenuEvent != null)
 			{
 				e.Handled = true;
 				// Anchors the menu at the centre of the focused row. Example: bounds X=0, Y=40,

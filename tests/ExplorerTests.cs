@@ -62,9 +62,16 @@ namespace Zaltenor.Forms.Tests
             {
                 using (var x = new Explorer<FolderTreeControl>())
                 {
+                    Directory.CreateDirectory(x.Disk.P("beta", "deep"));
                     TreeListNode inner = x.Go("alpha", "inner");
                     Assert.Equal("inner", inner.Text);
                     Assert.True(inner.ParentNode.Expanded && inner.ParentNode.ParentNode.Expanded);
+                    Assert.False(x.Control.FolderTree.Tree.IsUpdateLocked);
+
+                    // A folder that fails to load while drilling leaves the tree unlocked.
+                    x.Control.FolderTree.PrepareUnboundNodes += (s, e) => throw new IOException("unreadable");
+                    Assert.Throws<IOException>(() => x.Control.SelectedFolder = x.Disk.P("beta", "deep"));
+                    Assert.False(x.Control.FolderTree.Tree.IsUpdateLocked);
 
                     x.Control.SelectedFolder = x.Disk.P("missing");
                     Assert.Same(x.Root, x.Tree.FocusedNode);
@@ -229,6 +236,12 @@ namespace Zaltenor.Forms.Tests
                     Ui.Pump(() => Ui.Texts(bookmark).Contains("inner"), "the bookmark's folders");
                     x.Control.barItem_FavoritesTogButton.PerformClick();
                     Assert.True(folders.Bookmarks && folders.TreeBookMarks.Visible && !folders.Tree.Visible);
+                    // The folder tree drills to a path while the bookmarks tree is shown, and keeps its nodes to itself.
+                    string[] children = Ui.Texts(bookmark);
+                    x.Control.SelectedFolder = x.Disk.P("beta");
+                    Assert.Equal(x.Disk.P("beta"), folders.GetNodePath(folders.Tree.TreeList.FocusedNode));
+                    Assert.Same(bookmark, folders.TreeBookMarks.TreeList.Nodes.Cast<TreeListNode>().Single());
+                    Assert.Equal(children, Ui.Texts(bookmark));
 
                     folders.TreeBookMarks.TreeList.FocusedNode = bookmark;
                     x.Control.barItem_RemoveFromBookmarks.PerformClick();
@@ -364,6 +377,7 @@ namespace Zaltenor.Forms.Tests
                     x.Control.SelectedFolder = x.Disk.Root;
                     Assert.NotEqual(x.Disk.Root, x.Control.SelectedFolder);
                     Ui.Pump(() => x.Control.SelectedFolder == x.Disk.Root, "the pending path");
+                    Assert.False(x.Control.FolderTree.Tree.IsUpdateLocked);
 
                     Ui.Pump(() => Ui.Texts(x.Tree.FocusedNode).SequenceEqual(new[] { "alpha", "beta" }), "the folders only");
                     TreeListNode alpha = Ui.Child(x.Tree.FocusedNode, "alpha");

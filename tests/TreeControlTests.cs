@@ -128,9 +128,10 @@ namespace Zaltenor.Forms.Tests
             {
                 using (var x = new Explorer<FolderTreeControl>())
                 {
+                    TreeListNode root = x.Go();
+                    Ui.Key(x.Tree, Keys.Apps); // with no subscriber, nothing happens
                     var popups = new List<TreePopupMenuEventArgs>();
                     x.Control.FolderTree.Tree.ShowPopupMenu += (s, e) => popups.Add(e);
-                    TreeListNode root = x.Go();
                     TreeListNode file = Ui.Child(root, "b.txt");
                     Ui.Click(file, MouseButtons.Right);
                     Assert.Same(file, popups[0].HitNode);
