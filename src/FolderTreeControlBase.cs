@@ -252,26 +252,26 @@ namespace Zaltenor.Forms
 		/// </summary>
 		protected int _GetImageLazy(int index, DevExpress.XtraTreeList.Nodes.TreeListNode node)
 		{
-			TreeControl wtcv = node.TreeList.Parent as TreeControl;
+			TreeControl treeControl = node.TreeList.Parent as TreeControl;
 			DevExpress.Utils.ImageCollection images = node.TreeList.SelectImageList as DevExpress.Utils.ImageCollection;
 
 			// The cache is picked from the Bookmarks flag of the TreeControl holding this node, so
 			// each tree's cache matches its own ImageCollection.
-			Dictionary<int, int> imageTable = wtcv.Bookmarks ? _imageTable : _imageTableBookmarks;
+			Dictionary<int, int> imageTable = treeControl.Bookmarks ? _imageTableBookmarks : _imageTable;
 
 			int outIndex = -1;
 			if( !imageTable.ContainsKey(index ) )
 			{
 				// The new icon's position is the count before adding, e.g. 5 images present puts
 				// the new one at 5.
-				int outindex = images.Images.Count;
+				int newIndex = images.Images.Count;
 				
 				Icon icon = ShellImageList.GetIcon(index, true);
 				if( icon != null )
 				{
 					images.AddImage( icon.ToBitmap() );
-					imageTable[index] = outindex;
-					outIndex = outindex;
+					imageTable[index] = newIndex;
+					outIndex = newIndex;
 				}
 			}
 			else
