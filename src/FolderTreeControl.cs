@@ -116,7 +116,7 @@ namespace Zaltenor.Forms
             this._mailPreview.Name = "mailPreview1";
             this._mailPreview.Size = new System.Drawing.Size(628, 336);
             this._mailPreview.TabIndex = 0;
-            this._mailPreview.PreviewKeyDown += new System.Windows.Forms.PreviewKeyDownEventHandler(this._messageViewerCtl1_PreviewKeyDown);
+            this._mailPreview.PreviewKeyDown += new System.Windows.Forms.PreviewKeyDownEventHandler(this._mailPreview_PreviewKeyDown);
             // 
             // _splitContainer
             // 
@@ -143,7 +143,7 @@ namespace Zaltenor.Forms
         #endregion
 
         PreviewHandlerHost _previewHandlerHost;
-        private void _messageViewerCtl1_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+        private void _mailPreview_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
         {
            
         }
@@ -153,7 +153,7 @@ namespace Zaltenor.Forms
         /// </summary>
         private void displayCorrectControl(bool msg)
         {
-            if (msg == true)
+            if (msg)
             {
                 this._splitContainer.Panel2.Controls.Clear();
                 this._splitContainer.Panel2.Controls.Add(this._mailPreview);
@@ -282,8 +282,7 @@ namespace Zaltenor.Forms
         {
             get
             {
-                TreeControl subjectTreeControl = this.Bookmarks ? TreeBookMarks : Tree;                
-                return subjectTreeControl;
+                return this.Bookmarks ? TreeBookMarks : Tree;
             }
         }
 
@@ -398,20 +397,20 @@ namespace Zaltenor.Forms
 			if( EnableLogging ) Tracer.TraceDebug("Path is " + path);
 						
 			DevExpress.XtraTreeList.Nodes.TreeListNode result = null;
-			bool dir = false;
-			// The path counts as existing when its attributes can be read; the flag is named dir,
-			// but files pass too. Only IOException is caught, so other errors such as access
-			// denied or a bad path escape to the caller.
+			bool exists = false;
+			// The path counts as existing when its attributes can be read, so files pass too.
+			// Only IOException is caught, so other errors such as access denied or a bad path
+			// escape to the caller.
 			try
 			{
 				File.GetAttributes(path);
-				dir = true;
+				exists = true;
 			}
 			catch(IOException)
 			{}
 			// The drill works on the folder tree, which holds _rootNode, even while the bookmarks
 			// tree is shown.
-			if(dir)
+			if(exists)
 			{
                 // true means this call took the update lock and must release it; a lock already
                 // held by the caller is left alone.
@@ -530,12 +529,12 @@ namespace Zaltenor.Forms
                 {
                     // Assumes every clicked node's Tag is a NodeItem; any other Tag throws here
                     // outside the try.
-                    NodeItem item1 = hitInfo.Node.Tag as NodeItem;
-                    if (System.IO.File.Exists(item1.ShellItem.Path))
+                    NodeItem item = hitInfo.Node.Tag as NodeItem;
+                    if (System.IO.File.Exists(item.ShellItem.Path))
                     {                        
                         try
                         {
-                            string path = item1.ShellItem.Path;
+                            string path = item.ShellItem.Path;
                             // .msg and .eml (any case) open in the mail viewer; other existing
                             // files go to the system preview handlers. Preview errors are
                             // swallowed so a click never fails.
@@ -666,7 +665,7 @@ namespace Zaltenor.Forms
 				Cursor.Current = cursor;
 			}
             Log.Debug("_Tree_PrepareNodeTree(object sender, TreeNodeEventArgs e) OUT");
-            if (EnableLogging)Tracer.TraceDebug( string.Format("Prepare node tree end" ) );
+            if (EnableLogging)Tracer.TraceDebug("Prepare node tree end");
 		}
 
 
