@@ -131,8 +131,7 @@ namespace Zaltenor.Forms
         {
             get
             {
-                TreeControl target = Bookmarks ? TreeBookMarks : Tree;
-                return target;
+                return Bookmarks ? TreeBookMarks : Tree;
             }
         }
 
@@ -331,8 +330,8 @@ namespace Zaltenor.Forms
             // tree is shown.
             if (pathExists)
             {
-                bool flag = !Tree.IsUpdateLocked;
-                if (flag)
+                bool updateLocked = !Tree.IsUpdateLocked;
+                if (updateLocked)
                     Tree.BeginUpdate();
 
                 try
@@ -357,7 +356,7 @@ namespace Zaltenor.Forms
                 }
                 finally
                 {
-                    if (flag)
+                    if (updateLocked)
                         Tree.EndUpdate();
                 }
             }
@@ -367,15 +366,15 @@ namespace Zaltenor.Forms
 
 
 
-            String p = GetNodePath(node);
+            String outPath = GetNodePath(node);
             if (EnableLogging)
-                Tracer.TraceDebug("return " + (string.IsNullOrEmpty(p) ? "empty string" : p));
+                Tracer.TraceDebug("return " + (string.IsNullOrEmpty(outPath) ? "empty string" : outPath));
             // Clears the pending path only after a real match. While the path is still unmatched
             // it stays set, so each finished asynchronous expansion retries the drill once more
             // children exist.
-            if (!String.IsNullOrEmpty(p) && !String.IsNullOrEmpty(_pathNeedToSelect))
+            if (!String.IsNullOrEmpty(outPath) && !String.IsNullOrEmpty(_pathNeedToSelect))
                 _pathNeedToSelect = String.Empty;
-            return p;
+            return outPath;
         }
 
         private TreeListNode _DrillTree(TreeListNodes tnc, string path)
@@ -386,29 +385,29 @@ namespace Zaltenor.Forms
 
             foreach (TreeListNode item in tnc)
             {
-                string subJectNodePath = GetNodePath(item).ToUpper();
-                if (EnableLogging) Tracer.TraceDebug("enumerate sub path " + subJectNodePath);
+                string subPath = GetNodePath(item).ToUpper();
+                if (EnableLogging) Tracer.TraceDebug("enumerate sub path " + subPath);
 
                 // The shell parse name of the My Computer / This PC virtual folder; it has no disk
                 // path, so it is expanded and searched into directly rather than matched as a
                 // prefix of the target path.
-                if (subJectNodePath == "::{20D04FE0-3AEA-1069-A2D8-08002B30309D}")
+                if (subPath == "::{20D04FE0-3AEA-1069-A2D8-08002B30309D}")
                 {
                     item.Expanded = true;
-                    TreeListNode p = _DrillTree(item.Nodes, path);
-                    if (p != null)
+                    TreeListNode subResult = _DrillTree(item.Nodes, path);
+                    if (subResult != null)
                     {
-                        node = p;
+                        node = subResult;
                         break;
                     }
                 }
 
-                if (path == subJectNodePath)
+                if (path == subPath)
                 {
                     node = item;
                     break;
                 }
-                else if (path.IndexOf(subJectNodePath) > -1)
+                else if (path.IndexOf(subPath) > -1)
                 {
                     Tree.LoadNode(item);
                     if ((node = _DrillTree(item.Nodes, path)) != null)
@@ -483,7 +482,7 @@ namespace Zaltenor.Forms
             IFolderTreeNodeItem item = TreeControl.GetNodeItem(node) as IFolderTreeNodeItem;
             if (item.GetType() == typeof(NodeItem))
             {
-                bool flag = !subjectTreeControl.IsUpdateLocked;
+                bool updateLocked = !subjectTreeControl.IsUpdateLocked;
 
                 // update cursor
                 Cursor cursor = Cursor.Current;
@@ -492,7 +491,7 @@ namespace Zaltenor.Forms
                     Cursor.Current = Cursors.WaitCursor;
 
                     // start updating subject tree
-                    if (flag)
+                    if (updateLocked)
                     {
                         if (EnableLogging) Tracer.TraceDebug("Tree.BeginUpdate()");
                         subjectTreeControl.BeginUpdate();
@@ -527,7 +526,7 @@ namespace Zaltenor.Forms
                 }
                 finally
                 {
-                    if (flag)
+                    if (updateLocked)
                     {
                         subjectTreeControl.EndUpdate();
                     }
@@ -582,7 +581,7 @@ namespace Zaltenor.Forms
             Exception expandError,
             NodeItem folder_node,
             TreeListNode targetNode,
-            TreeListNode fakeItem,
+            TreeListNode fakeNode,
             ShellItem.ExpandResult result,
             int expandThreadId
             );
@@ -597,7 +596,7 @@ namespace Zaltenor.Forms
         /// <param name="result"></param>
         /// <param name="expandThreadId"></param> 
         private void _Tree_PrepareNodeTree_Async_Finish(Exception expandError, NodeItem folder_node,
-            TreeListNode targetNode, TreeListNode fakeItem, ShellItem.ExpandResult result, int expandThreadId)
+            TreeListNode targetNode, TreeListNode fakeNode, ShellItem.ExpandResult result, int expandThreadId)
         {
             if (m_Disposed || m_CancelExpandTasksEvent.WaitOne(0,false))
                 return;
@@ -610,7 +609,7 @@ namespace Zaltenor.Forms
                 if (EnableLogging)
                     Tracer.TraceDebug("Invoke Required");
                 Delegate_Tree_PrepareNodeTree_Async_Finish d = _Tree_PrepareNodeTree_Async_Finish;
-                BeginInvoke(d, expandError, folder_node, targetNode, fakeItem, result, expandThreadId);
+                BeginInvoke(d, expandError, folder_node, targetNode, fakeNode, result, expandThreadId);
             }
             else
             {
@@ -628,7 +627,7 @@ namespace Zaltenor.Forms
                 TreeControl subjectTreeControl = targetNode.TreeList != null ? (TreeControl)targetNode.TreeList.Parent : this.subjectTreeControl;
                 // Begin/EndUpdate is paired only when no outer caller holds the lock, so nested
                 // updates do not unlock early.
-                bool flag = !subjectTreeControl.IsUpdateLocked;
+                bool updateLocked = !subjectTreeControl.IsUpdateLocked;
 
                 // update cursor
                 Cursor cursor = Cursor.Current;
@@ -636,15 +635,15 @@ namespace Zaltenor.Forms
                 {
                     Cursor.Current = Cursors.WaitCursor;
 
-                    if (flag)
+                    if (updateLocked)
                     {
                         if (EnableLogging) Tracer.TraceDebug("Tree.BeginUpdate()");
                         subjectTreeControl.BeginUpdate();
                     }
 
                     // delete the pseudo node (such as loading folder)
-                    if (fakeItem != null)
-                        subjectTreeControl.DeleteNode(fakeItem);
+                    if (fakeNode != null)
+                        subjectTreeControl.DeleteNode(fakeNode);
 
                     if (expandError != null)
                     {
@@ -676,7 +675,7 @@ namespace Zaltenor.Forms
                 }
                 finally
                 {
-                    if (flag)
+                    if (updateLocked)
                     {
                         subjectTreeControl.EndUpdate();
                     }
