@@ -180,8 +180,7 @@ namespace Zaltenor.Forms
 
 		public TreeListNode GetNodeByPoint(Point p)
 		{
-			TreeListHitInfo hitInfo = TreeList.CalcHitInfo(p);
-			return hitInfo.Node;
+			return TreeList.CalcHitInfo(p).Node;
 		}
 
 		#region Node expanding
@@ -414,13 +413,12 @@ namespace Zaltenor.Forms
 		{
 			// Returns null for a null node, and for a Tag that is not an ITreeDataItem, such as
 			// the dummy's string.
-			return node == null ? node as ITreeDataItem : node.Tag != null ? node.Tag as ITreeDataItem : null;
+			return node == null ? null : node.Tag as ITreeDataItem;
 		}
 
 		public static string GetNodeText(TreeListNode node)
 		{
-			String text = node.GetValue(0) as String;
-			return text;
+			return node.GetValue(0) as String;
 		}
 
 		public static void SetNodeText(TreeListNode node, string text)
@@ -662,9 +660,8 @@ namespace Zaltenor.Forms
 		/// Only a double-click on a cell counts. Non-folders are browsed, while a folder only gets
 		/// focus.
 		/// </summary>
-		private void _TreeList_MouseDoubleClick(object sender, object _e)
+		private void _TreeList_MouseDoubleClick(object sender, MouseEventArgs e)
 		{
-			MouseEventArgs e = (MouseEventArgs)_e;
 			TreeListHitInfo info = TreeList.CalcHitInfo(e.Location);
 			if (info.HitInfoType == HitInfoType.Cell && (info.Node != null))
 			{
@@ -676,13 +673,11 @@ namespace Zaltenor.Forms
 			}
 		}
 
-		private void _TreeList_MouseClick(object sender, object _e)
+		private void _TreeList_MouseClick(object sender, MouseEventArgs e)
 		{
-			MouseEventArgs e = (MouseEventArgs)_e;
 			if (e.Button == MouseButtons.Right && _ShowPopupMenuEvent != null)
 			{
-				Point p = e.Location;
-				this._ShowPopupMenu(p);
+				this._ShowPopupMenu(e.Location);
 			}
 		}
 
@@ -734,11 +729,11 @@ namespace Zaltenor.Forms
 				// The event supplies screen coordinates, so they are converted before the hit
 				// test.
 				TreeListHitInfo hit = this.TreeList.CalcHitInfo(this.PointToClient(e.Location));
-				TreeListNode[] un = this.PrepareUniqueSelection();
+				TreeListNode[] uniqueSelection = this.PrepareUniqueSelection();
 
-				if (un.Length > 0 || hit.Node != null)
+				if (uniqueSelection.Length > 0 || hit.Node != null)
 				{
-					TreeDraggingEventArgs de = new TreeDraggingEventArgs(hit, un);
+					TreeDraggingEventArgs de = new TreeDraggingEventArgs(hit, uniqueSelection);
 					this._StartDraggingEvent(this, de);
 				}
 			}
@@ -777,8 +772,8 @@ namespace Zaltenor.Forms
 				e.Handled = true;
 				// Anchors the menu at the centre of the focused row. Example: bounds X=0, Y=40,
 				// W=200, H=18 give the point (100, 49).
-				Rectangle node = this.TreeList.ViewInfo.RowsInfo[this.treeView1.FocusedNode].Bounds;
-				_ShowPopupMenu(new Point(node.X + node.Width / 2, node.Y + node.Height / 2));
+				Rectangle bounds = this.TreeList.ViewInfo.RowsInfo[this.treeView1.FocusedNode].Bounds;
+				_ShowPopupMenu(new Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2));
 			}
 		}
 
