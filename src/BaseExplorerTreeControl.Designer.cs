@@ -230,7 +230,7 @@ namespace Zaltenor.Forms
             this.Controls.Add(this.barDockControlTop);
             this.Name = "ExplorerTreeControl";
             this.Size = new System.Drawing.Size(504, 502);
-            this.Load += new System.EventHandler(this._FolderTreeControl_Load);
+            this.Load += new System.EventHandler(this._BaseExplorerTreeControl_Load);
             ((System.ComponentModel.ISupportInitialize)(this.barManager1)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.popupMenu1)).EndInit();
             this.ResumeLayout(false);

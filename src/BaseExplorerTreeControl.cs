@@ -44,14 +44,14 @@ namespace Zaltenor.Forms
                 this._timer.Tick += new EventHandler(this._Timer_Tick);
 
                 // drag and drop events
-                fileTreeControl1.Tree.TreeList.DragOver += new DragEventHandler(folderTreeView1_DragOver);
-                fileTreeControl1.Tree.TreeList.DragDrop += new DragEventHandler(folderTreeView1_DragDrop);
+                fileTreeControl1.Tree.TreeList.DragOver += new DragEventHandler(_TreeList_DragOver);
+                fileTreeControl1.Tree.TreeList.DragDrop += new DragEventHandler(_TreeList_DragDrop);
                 fileTreeControl1.Tree.TreeList.AllowDrop = true;
 
                 // Both trees share the same drag handlers. Each handler picks the tree from the
                 // Bookmarks flag.
-                fileTreeControl1.TreeBookMarks.TreeList.DragOver += new DragEventHandler(folderTreeView1_DragOver);
-                fileTreeControl1.TreeBookMarks.TreeList.DragDrop += new DragEventHandler(folderTreeView1_DragDrop);
+                fileTreeControl1.TreeBookMarks.TreeList.DragOver += new DragEventHandler(_TreeList_DragOver);
+                fileTreeControl1.TreeBookMarks.TreeList.DragDrop += new DragEventHandler(_TreeList_DragDrop);
                 fileTreeControl1.TreeBookMarks.TreeList.AllowDrop = true;
 
                 this.popupMenu1.BeforePopup += new System.ComponentModel.CancelEventHandler(this.popupMenu1_BeforePopup);
@@ -110,7 +110,7 @@ namespace Zaltenor.Forms
                         NodeItem nodeItem = fileTreeControl1.SelectedItem as NodeItem;
 
                             (sender as PopupMenu).ItemLinks[5].Visible = nodeItem != null /* This is root */
-                                                                        && nodeItem.ShellItem != (nodeItem.ShellItem.Browser).DesktopItem
+                                                                        && nodeItem.ShellItem != nodeItem.ShellItem.Browser.DesktopItem
                                                                         && nodeItem.IsBrowsable;
                         (sender as PopupMenu).ItemLinks[6].Visible = false;
                     }
@@ -248,7 +248,7 @@ namespace Zaltenor.Forms
                 {
                     // Only existing files are kept, so the array can be empty but never holds
                     // folders or missing paths.
-                    List<string> pathes = new List<string>();
+                    List<string> paths = new List<string>();
                     for (int i = 0; i < nodeCount; i++)
                     {
                         TreeListNode node = fileTreeControl1.Bookmarks ? fileTreeControl1.TreeBookMarks.TreeList.Selection[i] : fileTreeControl1.Tree.TreeList.Selection[i];
@@ -256,14 +256,14 @@ namespace Zaltenor.Forms
                         {
                             string path = (node.Tag as NodeItem).Path;
                             if (File.Exists(path))
-                                pathes.Add(path);
+                                paths.Add(path);
                         }
                         catch (Exception ex)
                         {
                             Tracer.TraceException(ex);
                         }
                     }
-                    NewMailFromFiles.Invoke(sender, new PathsSelectArgs(pathes.ToArray()));
+                    NewMailFromFiles.Invoke(sender, new PathsSelectArgs(paths.ToArray()));
                 }
             }
         }
@@ -294,7 +294,7 @@ namespace Zaltenor.Forms
                 }
                 else
                 {
-                    List<string> pathes = new List<string>();
+                    List<string> paths = new List<string>();
                     for (int i = 0; i < nodeCount; i++)
                     {
                         TreeListNode node = fileTreeControl1.Bookmarks ? fileTreeControl1.TreeBookMarks.TreeList.Selection[i] : fileTreeControl1.Tree.TreeList.Selection[i];
@@ -304,14 +304,14 @@ namespace Zaltenor.Forms
                             // Paths that are not existing directories are dropped. The event still
                             // fires once, even with an empty array.
                             if (Directory.Exists(path))
-                                pathes.Add(path);
+                                paths.Add(path);
                         }
                         catch (Exception ex)
                         {
                             Tracer.TraceException(ex);
                         }
                     }
-                    AddedToBookmarks.Invoke(sender, new PathsSelectArgs(pathes.ToArray()));
+                    AddedToBookmarks.Invoke(sender, new PathsSelectArgs(paths.ToArray()));
                 }
             }
         }
@@ -342,7 +342,7 @@ namespace Zaltenor.Forms
                 }
                 else
                 {
-                    List<string> pathes = new List<string>();
+                    List<string> paths = new List<string>();
                     for (int i = 0; i < nodeCount; i++)
                     {
                         TreeListNode node = fileTreeControl1.Bookmarks ? fileTreeControl1.TreeBookMarks.TreeList.Selection[i] : fileTreeControl1.Tree.TreeList.Selection[i];
@@ -352,14 +352,14 @@ namespace Zaltenor.Forms
                             // Paths that are not existing directories are dropped. The event still
                             // fires once, even with an empty array.
                             if (Directory.Exists(path))
-                                pathes.Add(path);
+                                paths.Add(path);
                         }
                         catch (Exception ex)
                         {
                             Tracer.TraceException(ex);
                         }
                     }
-                    RemovedFromBookmarks.Invoke(sender, new PathsSelectArgs(pathes.ToArray()));
+                    RemovedFromBookmarks.Invoke(sender, new PathsSelectArgs(paths.ToArray()));
                 }
             }
         }
@@ -447,9 +447,7 @@ namespace Zaltenor.Forms
             // The new() constraint guarantees a public parameterless constructor, so
             // GetConstructor does not return null here.
             ConstructorInfo constructor = baseType.GetConstructor(new Type[0]);
-            TFolderTreeControl newControl = (TFolderTreeControl)constructor.Invoke(new object[0]);
-            
-            return newControl;
+            return (TFolderTreeControl)constructor.Invoke(new object[0]);
         }
 
 
@@ -557,15 +555,14 @@ namespace Zaltenor.Forms
         private void _barItem_FavoritesTogButton_ItemClick(object sender, ItemClickEventArgs e)
         {
             // The bookmarks view follows the toggle button's checked state.
-            TFolderTreeControl folderTree = this.FolderTree;
-            folderTree.Bookmarks = this.barItem_FavoritesTogButton.Checked;
+            this.FolderTree.Bookmarks = this.barItem_FavoritesTogButton.Checked;
         }
 
 
         /// <summary>
-        /// Process drap over event
+        /// Process drag over event
         /// </summary>
-        private void folderTreeView1_DragOver(object sender, DragEventArgs e)
+        private void _TreeList_DragOver(object sender, DragEventArgs e)
         {
             // Every drag is accepted as a copy, whatever it carries.
             e.Effect = DragDropEffects.Copy;
@@ -584,9 +581,9 @@ namespace Zaltenor.Forms
         }
 
         /// <summary>
-        /// Process drap drop event
+        /// Process drag drop event
         /// </summary>
-        private void folderTreeView1_DragDrop(object sender, DragEventArgs e)
+        private void _TreeList_DragDrop(object sender, DragEventArgs e)
         {
             object draggedData = e.Data.GetData("RenPrivateMessages");
             e.Effect = DragDropEffects.Copy;
@@ -613,7 +610,7 @@ namespace Zaltenor.Forms
             }
         }
 
-        private void _FolderTreeControl_Load(object sender, EventArgs e)
+        private void _BaseExplorerTreeControl_Load(object sender, EventArgs e)
         {
 
         }
