@@ -11,7 +11,7 @@ using Zaltenor.Forms.Controls;
 namespace Zaltenor.Forms.Tests
 {
     /// <summary>
-    /// The jobs of BaseExplorerTreeControl with its folder trees, one test each.
+    /// What BaseExplorerTreeControl does with its folder trees, one test for each task.
     /// </summary>
     public class ExplorerTests
     {

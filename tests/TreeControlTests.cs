@@ -9,7 +9,7 @@ using Xunit;
 namespace Zaltenor.Forms.Tests
 {
     /// <summary>
-    /// The jobs of TreeControl, driven through the folder tree that FolderTreeControl holds.
+    /// What TreeControl does, driven through the folder tree that FolderTreeControl holds.
     /// </summary>
     public class TreeControlTests
     {
